@@ -30,7 +30,7 @@ namespace RenlaLix
         /// <summary>
         /// Water drawn per spray, scaled by how many cells the current radius covers.
         /// </summary>
-        public float usage => usagePerCell * GenRadial.NumCellsInRadius(radius);
+        public float usage => Props.usagePerCell * GenRadial.NumCellsInRadius(radius);
         public virtual bool ShouldIrrigate => true;
 
         public override void PostSpawnSetup(bool respawningAfterLoad)

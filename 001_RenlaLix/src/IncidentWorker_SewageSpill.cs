@@ -27,8 +27,10 @@ namespace RenlaLix
 			var maybe_yield_this = IntVec3.Invalid;
 
 			// Called by reflection, so a change to this method's parameter list breaks it only at
-			// runtime.
-			AccessTools.Method(typeof(GenPlace), "TryFindPlaceSpotNear").Invoke(null, new object[] { intVec, map, filth, true, maybe_yield_this, null });
+			// runtime. The found spot comes back through the out argument, args[4].
+			var args = new object[] { intVec, map, filth, true, maybe_yield_this, null };
+			AccessTools.Method(typeof(GenPlace), "TryFindPlaceSpotNear").Invoke(null, args);
+			GenSpawn.Spawn(filth, (IntVec3)args[4], map);
 
 			// Sets thickness directly, then thickens once more.
 			filth.thickness = 20;

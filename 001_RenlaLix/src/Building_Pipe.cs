@@ -1,0 +1,9 @@
+using Verse;
+
+namespace RenlaLix
+{
+    public class Building_Pipe : Building
+    {
+        public CompPipe pipe => GetComp<CompPipe>();
+    }
+}

@@ -1,0 +1,8 @@
+using Verse;
+
+namespace RenlaLix
+{
+    public class CompAirconBaseUnit : ThingComp
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using Verse;
+
+namespace RenlaLix
+{
+    public enum PipeType
+    {
+        Sewage,
+        Air
+    }
+
+    public class CompProperties_Pipe : CompProperties
+    {
+        public PipeType mode;
+
+        public CompProperties_Pipe()
+        {
+            compClass = typeof(CompPipe);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace RenlaLix
+{
+    public enum ContaminationLevel
+    {
+        Untreated,
+        Contaminated
+    }
+}

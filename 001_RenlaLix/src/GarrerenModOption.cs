@@ -1,0 +1,8 @@
+namespace RenlaLix
+{
+    public class GarrerenModOption
+    {
+        public string label;
+        public float value;
+    }
+}

@@ -1,0 +1,11 @@
+using RimWorld;
+
+namespace RenlaLix
+{
+    [DefOf]
+    public static class ModOption
+    {
+        public static GarrerenModOptions SewageProcRate;
+        public static GarrerenModOptions SewageGridCapacity;
+    }
+}

@@ -1,0 +1,17 @@
+using RimWorld;
+using Verse;
+
+namespace RenlaLix
+{
+    public class Need_Bladder : Need
+    {
+        public Need_Bladder(Pawn pawn) : base(pawn)
+        {
+        }
+
+        public override void NeedInterval()
+        {
+            CurLevel -= def.fallPerDay * pawn.GetStatValue(DubDef.BladderRateMultiplier) * 150f / 60000f;
+        }
+    }
+}
