@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using RimWorld;
 using Verse;
 using Xunit;
@@ -12,6 +14,7 @@ namespace Tests
 	public static class Boot
 	{
 		public static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
+		public static List<string> LoadProblems;
 		private static bool loaded;
 
 		public static void Load()
@@ -20,6 +23,7 @@ namespace Tests
 			loaded = true;
 			LoadedModManager.ConfigFolderPath = Path.Combine(Path.GetTempPath(), "RenlaLixTests" + Guid.NewGuid());
 			LoadedModManager.LoadAllActiveMods(Path.Combine(Root, "001_RenlaLix"), Path.Combine(Root, "002_VPELeak"));
+			LoadProblems = Log.errors.Concat(Log.warnings).ToList();
 		}
 
 		public static Map NewMap(int size = 40)
