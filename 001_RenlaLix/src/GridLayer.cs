@@ -101,7 +101,7 @@ namespace RenlaLix
 		{
 			// Each value is saved as a ushort scaled from the 0..100 range, so save and load lose
 			// precision. For example, 50 becomes 32768 and loads back as about 50.0008.
-			MapExposeUtility.ExposeUshort(map, c => CompoundFloatToShort(ValueAt(c)), delegate (IntVec3 c, ushort val)
+			MapExposeUtility.ExposeUshort(map, c => CompoundFloatToShort(ValueAtFloat(c)), delegate (IntVec3 c, ushort val)
 			{
 				Grid[map.cellIndices.CellToIndex(c)] = compoundShortToFloat(val);
 			}, "Grid");
