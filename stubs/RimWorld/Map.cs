@@ -101,7 +101,7 @@ namespace Verse
 
 	public static class GenSight
 	{
-		public static bool LineOfSight(IntVec3 start, IntVec3 end, Map map) => true;
+		public static bool LineOfSight(IntVec3 start, IntVec3 end, Map map) => start.InBounds(map) && end.InBounds(map);
 	}
 
 	public enum RegionType { Set_All }
