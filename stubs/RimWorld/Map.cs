@@ -125,7 +125,6 @@ namespace Verse
 		public static Room GetRoom(this IntVec3 c, Map map) => map.room;
 		public static Room GetRoom(this Thing t, RegionType allowedRegionTypes = RegionType.Set_All) => t.Map.room;
 		public static TerrainDef GetTerrain(this IntVec3 c, Map map) => map.terrainGrid.TryGetValue(c, out var t) ? t : map.defaultTerrain;
-		public static IEnumerable<Thing> GetThingList(this IntVec3 c, Map map) => map.thingGrid.ThingsAt(c);
 		public static Building GetEdifice(this IntVec3 c, Map map) => map.thingGrid.ThingsAt(c).OfType<Building>().FirstOrDefault(b => b.def.altitudeLayer != AltitudeLayer.Conduits);
 		public static Thing GetFirstThing(this IntVec3 c, Map map, ThingDef def) => map.thingGrid.ThingsAt(c).FirstOrDefault(t => t.def == def);
 		public static T GetFirstThing<T>(this IntVec3 c, Map map) where T : Thing => map.thingGrid.ThingsAt(c).OfType<T>().FirstOrDefault();

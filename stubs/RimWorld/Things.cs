@@ -217,7 +217,7 @@ namespace RimWorld
 	public class CompProperties_Art : CompProperties { public CompProperties_Art() { compClass = typeof(CompArt); } }
 	public class CompProperties_Flickable : CompProperties { public CompProperties_Flickable() { compClass = typeof(CompFlickable); } }
 	public class CompProperties_Breakdownable : CompProperties { public CompProperties_Breakdownable() { compClass = typeof(CompBreakdownable); } }
-	public class CompProperties_Power : CompProperties { public float basePowerConsumption; public CompProperties_Power() { compClass = typeof(CompPowerTrader); } }
+	public class CompProperties_Power : CompProperties { public CompProperties_Power() { compClass = typeof(CompPowerTrader); } }
 	public class CompProperties_HeatPusher : CompProperties { public float heatPerSecond; public CompProperties_HeatPusher() { compClass = typeof(CompHeatPusher); } }
 	public class ThingFilter { }
 

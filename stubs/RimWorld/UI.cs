@@ -204,7 +204,6 @@ namespace Verse.Sound
 		public SoundDef def;
 		public bool Ended;
 		public void Maintain() { }
-		public void End() => Ended = true;
 	}
 
 	public static class SoundStarter

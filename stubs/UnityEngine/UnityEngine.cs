@@ -10,10 +10,9 @@ namespace UnityEngine
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
-		public override string ToString() => $"({x:0.0}, {y:0.0}, {z:0.0})";
 	}
 
-	public struct Quaternion { public static Quaternion identity => default; public static Quaternion AngleAxis(float angle, Vector3 axis) => default; }
+	public struct Quaternion { public static Quaternion identity => default; }
 
 	public struct Matrix4x4 { public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { } }
 
