@@ -73,6 +73,13 @@ namespace Tests
 			RenlaLixMod.Settings.QualityComps = true;
 			RenlaLixMod.Settings.ModOptionDefValues.Clear();
 			mod.WriteSettings();
+			RenlaLixMod.LiteModeMasterSwitch = true;
+			Listing_Standard.drawn.Clear();
+			Log.errors.Clear();
+			mod.DoSettingsWindowContents(new Rect());
+			RenlaLixMod.LiteModeMasterSwitch = false;
+			Assert.Empty(Log.errors);
+			Assert.DoesNotContain(Listing_Standard.drawn, d => d.StartsWith("sewage treatment rate"));
 		}
 
 		[Fact]

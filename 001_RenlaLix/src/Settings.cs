@@ -49,7 +49,7 @@ namespace RenlaLix
             listing.CheckboxLabeled("RimatomicsLink".Translate(), ref RimatomicsLink);
             listing.CheckboxLabeled("Hydroponics".Translate(), ref Hydroponics);
             listing.CheckboxLabeled("PassiveWaterCoolers".Translate(), ref PassiveWaterCoolers);
-            foreach (var def in DefDatabase<GarrerenModOptions>.AllDefs.Where(x => x.AutoList))
+            foreach (var def in DefDatabase<GarrerenModOptions>.AllDefs.Where(x => x.AutoList && (!LiteMode || ModsConfig.IsActive("Zendaza.RenlaLix." + x.AddonPack))))
             {
                 if (listing.ButtonTextLabeled(def.label, def.Setting.label, tooltip: def.tip))
                 {
