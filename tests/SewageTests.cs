@@ -192,9 +192,11 @@ namespace Tests
 			g.SetAt(c, 50);
 			g.AddRadial(c, m, 4, 10);
 			Assert.Equal(new[] { 50, 7.5f, 5, 2.5f }, R(20));
+			g.SetAt(V(25, 25), 150);
 			var n = new MapComponent_Hygiene(m);
 			Scribe.LoadFromString(n, Scribe.SaveToString(DubUtils.Hygiene(m)));
 			Assert.Equal(7.5, n.SewageGrid.ValueAtFloat(V(21, 20)), 2);
+			Assert.Equal(100f, n.SewageGrid.ValueAtFloat(V(25, 25)));
 			g.RemoveRadial(c, m, 4, 10);
 			Assert.Equal(new[] { 0, 2.5f, 5, 2.5f }, R(20));
 		}

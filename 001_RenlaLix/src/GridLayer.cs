@@ -109,9 +109,8 @@ namespace RenlaLix
 
 		private static ushort CompoundFloatToShort(float depth)
 		{
-			// Values outside 0..100 give a result outside the ushort range, and the cast does not
-			// clamp it.
-			return (ushort)Mathf.RoundToInt(depth / 100f * 65535f);
+			// Values outside 0..100 are clamped to it, so they load as 0 or 100.
+			return (ushort)Mathf.RoundToInt(Mathf.Clamp(depth, 0f, 100f) / 100f * 65535f);
 		}
 
 		private static float compoundShortToFloat(ushort depth)
