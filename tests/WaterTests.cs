@@ -160,7 +160,7 @@ namespace Tests
 			{
 				Assert.Equal(s.defaultBaseValue + (s == StatDefOf.Mass ? 200 : 2), t.GetStatValue(s), 3);
 				Assert.Equal(s.defaultBaseValue, p.GetStatValue(s));
-				Assert.Single(s.parts, x => x.ExplanationPart(StatRequest.For(t)) != null);
+				Assert.Single(s.parts, x => x.ExplanationPart(StatRequest.For(t)) == "Water: +" + (s == StatDefOf.Mass ? 200 : 2));
 				Assert.All(s.parts, x => Assert.Null(x.ExplanationPart(StatRequest.For(p))));
 			}
 		}

@@ -13,7 +13,7 @@ namespace RenlaLix
         public override string ExplanationPart(StatRequest req)
         {
             var storage = (req.Thing as ThingWithComps)?.GetComp<CompWaterStorage>();
-            return storage == null ? null : "Water: +" + (storage.WaterStorage * 0.01f).ToString("0.##");
+            return storage == null ? null : "HyWater".Translate() + ": +" + (storage.WaterStorage * 0.01f).ToString("0.##");
         }
     }
 }
