@@ -38,8 +38,13 @@ Console.WriteLine("== Log");
 Log.messages.ForEach(m => Console.WriteLine(m));
 Log.warnings.ForEach(m => Console.WriteLine("Warning: " + m));
 Log.errors.ForEach(m => Console.WriteLine("Error: " + m));
+var hygiene = DubUtils.Hygiene(map);
+var cells = GenRadial.RadialCellsAround(sprinkler.Position, ((ThingWithComps)sprinkler).GetComp<CompSprinkler>().radius).Where(c => c.InBounds(map));
 foreach (var thing in new[] { tank, outlet, tower, sprinkler, pool })
 {
 	Console.WriteLine($"== {thing.Label}");
-	Console.WriteLine(thing.GetInspectString());
+	Console.WriteLine(thing == outlet ? $"Buffer {((ThingWithComps)outlet).GetComp<CompSewageOutlet>().sewageBuffer:0.#}; sewage on the map {hygiene.SewageGrid.Grid.Sum():0.#}"
+		: thing == tower ? $"Water held {tower.GetComp<CompWaterStorage>().WaterStorage:0.#}"
+		: thing == sprinkler ? $"Irrigation on {cells.Count(c => hygiene.IrrigationGrid.ValueAtFloat(c) > 0f)} of {cells.Count()} cells around it"
+		: thing.GetInspectString());
 }
