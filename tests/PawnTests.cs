@@ -160,6 +160,12 @@ namespace Tests
 			Assert.All(x, p => Assert.True(L(p) > .99f && p.CurJob == null));
 			Assert.NotNull(x[0].Position.GetFirstThing(m, DubDef.FilthFaeces));
 			Assert.All(s, p => Assert.True(p.needs.allNeeds.All(q => q.CurLevel == .5f) && p.health.hediffSet.hediffs.Count + p.needs.mood.thoughts.memories.Memories.Count == 0 && p.CurJob == null));
+			var an = P();
+			an.story = null;
+			an.needs.allNeeds.RemoveAll(q => q is Need_Mood);
+			Cast("BladderIllness", c, an);
+			Cast("EmptyBladder", c, an);
+			Assert.True(an.health.hediffSet.hediffs.Count == 2 && L(an) == 0);
 		}
 	}
 }

@@ -238,8 +238,9 @@ namespace VPELeak
                     }
 
                     // A masochist gets only the masochist memory and no social thought toward the
-                    // caster. Everyone else gets both negative thoughts.
-                    if (target.story.traits.HasTrait(TraitDefOf.Masochist) == false)
+                    // caster. Everyone else gets both negative thoughts, but an animal, which has
+                    // no story, gets neither.
+                    if (target.story?.traits.HasTrait(TraitDefOf.Masochist) == false)
                     {
                         VPELeaks.VPELeak_SetPawnMemory(target, "VPELEAK_NEGATIVE_SOILED");
                         // When the caster is not a pawn, Caster is null here and becomes the
@@ -247,7 +248,7 @@ namespace VPELeak
                         VPELeaks.VPELeak_SetPawnSocialThought(target, Caster, "VPELEAK_SOILMYSELF");
                     }
 
-                    if (target.story.traits.HasTrait(TraitDefOf.Masochist) == true)
+                    if (target.story?.traits.HasTrait(TraitDefOf.Masochist) == true)
                     {
                         VPELeaks.LowerPrisonerResistance(target);
                         VPELeaks.VPELeak_SetPawnMemory(target, "VPELEAK_MASOCHIST_SOILED");
@@ -280,13 +281,13 @@ namespace VPELeak
 
                         VPELeaks.LowerPrisonerResistance(target);
 
-                        if (target.story.traits.HasTrait(TraitDefOf.Masochist) == false)
+                        if (target.story?.traits.HasTrait(TraitDefOf.Masochist) == false)
                         {
                             VPELeaks.VPELeak_SetPawnMemory(target, "VPELEAK_NEGATIVE_PEED");
                             VPELeaks.VPELeak_SetPawnSocialThought(target, Caster, "VPELEAK_PEEMYSELF");
                         }
 
-                        if (target.story.traits.HasTrait(TraitDefOf.Masochist) == true)
+                        if (target.story?.traits.HasTrait(TraitDefOf.Masochist) == true)
                         {
                             VPELeaks.VPELeak_SetPawnMemory(target, "VPELEAK_MASOCHIST_PEED");
                         }
