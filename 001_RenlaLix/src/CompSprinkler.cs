@@ -205,7 +205,7 @@ namespace RenlaLix
             moteThrown.rotationRate = Rand.Chance(0.5f) ? (-30) : (30);
             moteThrown.exactPosition = parent.Position.ToVector3Shifted();
             GenSpawn.Spawn(moteThrown, parent.Position, previousMap);
-            return false;
+            return true;
         }
 
         [MultiplayerMod.API.SyncMethod]

@@ -165,8 +165,8 @@ namespace RenlaLix
 					if (!RenlaLixMod.Settings.QualityComps)
 					{
 						thing.comps.RemoveAll(x => x is CompProperties_Art);
-						// Removes any comp whose class is CompQuality or one of its base types.
-						thing.comps.RemoveAll(x => x.compClass.IsAssignableFrom(typeof(CompQuality)));
+						// Removes any comp whose class is CompQuality or a subclass of it.
+						thing.comps.RemoveAll(x => typeof(CompQuality).IsAssignableFrom(x.compClass));
 					}
 
 				}
@@ -315,7 +315,7 @@ namespace RenlaLix
 				GivePipe(linkEnabled, HyperweaveRefiner);
 				GiveFuel(linkEnabled, HyperweaveRefiner, 100f, 1f, "HyWater".Translate());
 			}
-			if (DefDatabase<ThingDef>.defsByName.TryGetValue("SynthyleneRefiner", out var SMCrudeCracker))
+			if (DefDatabase<ThingDef>.defsByName.TryGetValue("SMCrudeCracker", out var SMCrudeCracker))
 			{
 				GivePipe(linkEnabled, SMCrudeCracker);
 				GiveFuel(linkEnabled, SMCrudeCracker, 100f, 1f, "HyWater".Translate());
