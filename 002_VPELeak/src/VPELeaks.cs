@@ -6,11 +6,7 @@ using Verse;
 using Verse.AI;
 using System;
 using System.Linq;
-using System.Security.Cryptography.X509Certificates;
-using static UnityEngine.Scripting.GarbageCollector;
-using System.Security.Cryptography;
 using UnityEngine;
-using LudeonTK;
 using Ability = VFECore.Abilities.Ability;
 
 
@@ -136,7 +132,6 @@ namespace VPELeak
     {
         public override void Cast(GlobalTargetInfo[] targets, Ability ability)
         {
-            var Caster = ability.Caster;
             foreach (var targetInfo in targets)
             {
                 var target = targetInfo.Thing as Pawn;
@@ -161,7 +156,6 @@ namespace VPELeak
     {
         public override void Cast(GlobalTargetInfo[] targets, Ability ability)
         {
-            var Caster = ability.Caster;
             foreach (var targetInfo in targets)
             {
                 var target = targetInfo.Thing as Pawn;
@@ -184,7 +178,6 @@ namespace VPELeak
     {
         public override void Cast(GlobalTargetInfo[] targets, Ability ability)
         {
-            var Caster = ability.Caster;
             foreach (var targetInfo in targets)
             {
                 var target = targetInfo.Thing as Pawn;
@@ -215,7 +208,7 @@ namespace VPELeak
                 {
                     // Check if the target already has the "Diarrhea" or "Cholera" hediff
                     var ExistingDiarrhea = target.health.hediffSet.GetFirstHediffOfDef(HediffDef.Named("Diarrhea"));
-                    var ExistingChulera = target.health.hediffSet.GetFirstHediffOfDef(HediffDef.Named("Cholera"));
+                    var ExistingCholera = target.health.hediffSet.GetFirstHediffOfDef(HediffDef.Named("Cholera"));
 
                     // Every target takes one resistance cut here. A masochist takes a second cut
                     // further down.
@@ -225,16 +218,16 @@ namespace VPELeak
                     // a second copy or reset the severity of one the target already has.
                     if (ExistingDiarrhea == null)
                     {
-                        var LeakDiarrhea = HediffMaker.MakeHediff(HediffDef.Named("Diarrhea"), target) as Hediff;
+                        var LeakDiarrhea = HediffMaker.MakeHediff(HediffDef.Named("Diarrhea"), target);
                         LeakDiarrhea.Severity = 0.40f;
                         target.health.AddHediff(LeakDiarrhea, null);
                     }
 
-                    if (ExistingChulera == null)
+                    if (ExistingCholera == null)
                     {
-                        var LeakChulera = HediffMaker.MakeHediff(HediffDef.Named("Cholera"), target) as Hediff;
-                        LeakChulera.Severity = 0.40f;
-                        target.health.AddHediff(LeakChulera, null);
+                        var LeakCholera = HediffMaker.MakeHediff(HediffDef.Named("Cholera"), target);
+                        LeakCholera.Severity = 0.40f;
+                        target.health.AddHediff(LeakCholera, null);
                     }
 
                     // A masochist gets only the masochist memory and no social thought toward the

@@ -91,8 +91,3 @@ namespace RimWorld.Planet
 		public static implicit operator GlobalTargetInfo(Thing t) => new GlobalTargetInfo { Thing = t };
 	}
 }
-
-namespace LudeonTK
-{
-	public class DebugActionAttribute : Attribute { }
-}

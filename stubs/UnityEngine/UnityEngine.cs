@@ -54,8 +54,3 @@ namespace UnityEngine
 		public static bool Approximately(float a, float b) => Math.Abs(a - b) < 1E-06f;
 	}
 }
-
-namespace UnityEngine.Scripting
-{
-	public static class GarbageCollector { }
-}
