@@ -110,13 +110,13 @@ namespace RenlaLix
             return stringBuilder.ToString().TrimEndNewlines();
         }
 
-        [MultiplayerMod.API.SyncMethod]
+        [Multiplayer.API.SyncMethod]
         public void SetPcntToEmpty(float bint)
         {
             PcntToEmpty = bint;
         }
 
-        [MultiplayerMod.API.SyncMethod]
+        [Multiplayer.API.SyncMethod]
         public void SetAllow(bool bint)
         {
             AllowDrain = bint;

@@ -51,7 +51,7 @@ namespace RenlaLix
         /// Sync method, so in multiplayer the fill runs on every client, not only the one that
         /// clicked.
         /// </summary>
-        [MultiplayerMod.API.SyncMethod]
+        [Multiplayer.API.SyncMethod]
         public void philcollins()
         {
             sewageBuffer = Props.capacity;

@@ -58,7 +58,7 @@ namespace RenlaLix
             return spot.IsValid;
         }
 
-        [MultiplayerMod.API.SyncMethod]
+        [Multiplayer.API.SyncMethod]
         public void godforce()
         {
             if(GetSewageDumpSpot(out var spot))

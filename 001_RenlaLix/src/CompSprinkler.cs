@@ -208,7 +208,7 @@ namespace RenlaLix
             return true;
         }
 
-        [MultiplayerMod.API.SyncMethod]
+        [Multiplayer.API.SyncMethod]
         public void sprinkDown()
         {
             // Radius steps by 1 between 1.9 and 6.9, so five presses take it from the maximum to
@@ -216,7 +216,7 @@ namespace RenlaLix
             radius = Mathf.Max(1.9f, radius - 1f);
         }
 
-        [MultiplayerMod.API.SyncMethod]
+        [Multiplayer.API.SyncMethod]
         public void sprinkUp()
         {
             radius = Mathf.Min(6.9f, radius + 1f);

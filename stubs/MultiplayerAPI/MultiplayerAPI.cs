@@ -9,10 +9,7 @@ namespace Multiplayer.API
 		public static bool enabled => false;
 		public static void RegisterAll(Assembly assembly) { }
 	}
-}
 
-namespace MultiplayerMod.API
-{
 	[AttributeUsage(AttributeTargets.Method)]
 	public class SyncMethodAttribute : Attribute { }
 }
