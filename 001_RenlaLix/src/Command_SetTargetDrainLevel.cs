@@ -12,8 +12,8 @@ namespace RenlaLix
     [StaticConstructorOnStartup]
     public class Command_SetTargetDrainLevel : Command
     {
-        public CompSepticTank refuelable;
-        private List<CompSepticTank> refuelables;
+        public CompSepticTank tank;
+        private List<CompSepticTank> tanks;
 
         public override void ProcessInput(Event ev)
         {
@@ -23,40 +23,40 @@ namespace RenlaLix
             }
 
             base.ProcessInput(ev);
-            if(refuelables == null)
+            if(tanks == null)
             {
-                refuelables = new List<CompSepticTank>();
+                tanks = new List<CompSepticTank>();
             }
 
             // The clicked gizmo's own tank may already be in the list. This check keeps it from
             // being added twice.
-            if(!refuelables.Contains(refuelable))
+            if(!tanks.Contains(tank))
             {
-                refuelables.Add(this.refuelable);
+                tanks.Add(this.tank);
             }
 
             // Slider runs 10–100 and stores value/100, so the level is 0.1–1.0. It starts at the
             // clicked tank's current level.
             var window = new Dialog_Slider(TextGetter, 10, 100, delegate(int value)
             {
-                for(var i = 0; i < refuelables.Count; i++)
+                for(var i = 0; i < tanks.Count; i++)
                 {
-                    refuelables[i].SetPcntToEmpty(value / 100f);
+                    tanks[i].SetPcntToEmpty(value / 100f);
                 }
-            }, (int)(refuelable.PcntToEmpty * 100f));
+            }, (int)(tank.PcntToEmpty * 100f));
             Find.WindowStack.Add(window);
         }
 
         public override bool InheritInteractionsFrom(Gizmo other)
         {
-            if(refuelables == null)
+            if(tanks == null)
             {
-                refuelables = new List<CompSepticTank>();
+                tanks = new List<CompSepticTank>();
             }
 
             // Gathers the other selected tank into this gizmo's list. Returning false leaves the
             // other gizmo's action out of the merge.
-            refuelables.Add(((Command_SetTargetDrainLevel)other).refuelable);
+            tanks.Add(((Command_SetTargetDrainLevel)other).tank);
             return false;
         }
     }

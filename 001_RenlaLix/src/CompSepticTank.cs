@@ -111,15 +111,15 @@ namespace RenlaLix
         }
 
         [Multiplayer.API.SyncMethod]
-        public void SetPcntToEmpty(float bint)
+        public void SetPcntToEmpty(float value)
         {
-            PcntToEmpty = bint;
+            PcntToEmpty = value;
         }
 
         [Multiplayer.API.SyncMethod]
-        public void SetAllow(bool bint)
+        public void SetAllow(bool value)
         {
-            AllowDrain = bint;
+            AllowDrain = value;
         }
 
         public override IEnumerable<Gizmo> CompGetGizmosExtra()
@@ -140,7 +140,7 @@ namespace RenlaLix
             {
                 defaultLabel = "DrainAdd".Translate(),
                 defaultDesc = "DrainAdd_desc".Translate(),
-                refuelable = this,
+                tank = this,
                 Disabled = !AllowDrain
             };
         }

@@ -44,14 +44,14 @@ namespace RenlaLix
         public bool GetSewageDumpSpot(out IntVec3 spot)
         {
             spot = IntVec3.Invalid;
-            foreach(var tospawnthe in GetDumpCellRect(parent.Position, parent.Rotation).Cells.Where(x =>
+            foreach(var cell in GetDumpCellRect(parent.Position, parent.Rotation).Cells.Where(x =>
                          PipeComp.MapComp.CanHaveSewage(x)
                          && PipeComp.MapComp.SewageGrid.ValueAt(x) <=
                          ModOption.SewageGridCapacity.Val * 3f))
             {
-                if(parent.Position.DistanceTo(tospawnthe) < parent.Position.DistanceTo(spot))
+                if(parent.Position.DistanceTo(cell) < parent.Position.DistanceTo(spot))
                 {
-                    spot = tospawnthe;
+                    spot = cell;
                 }
             }
 

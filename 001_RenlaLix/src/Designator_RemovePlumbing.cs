@@ -66,18 +66,18 @@ namespace RenlaLix
                 return;
             }
 
-            List<FloatMenuOption> debugRoomStatsOpts = new List<FloatMenuOption>();
-            debugRoomStatsOpts.Add(new FloatMenuOption("RemovePlumbing".Translate(), delegate
+            List<FloatMenuOption> options = new List<FloatMenuOption>();
+            options.Add(new FloatMenuOption("RemovePlumbing".Translate(), delegate
             {
                 this.RemovalMode = PipeType.Sewage;
                 base.ProcessInput(ev);
             }));
-            debugRoomStatsOpts.Add(new FloatMenuOption("RemoveAirCon".Translate(), delegate
+            options.Add(new FloatMenuOption("RemoveAirCon".Translate(), delegate
             {
                 this.RemovalMode = PipeType.Air;
                 base.ProcessInput(ev);
             }));
-            Find.WindowStack.Add(new FloatMenu(debugRoomStatsOpts));
+            Find.WindowStack.Add(new FloatMenu(options));
         }
 
         public override AcceptanceReport CanDesignateCell(IntVec3 c)

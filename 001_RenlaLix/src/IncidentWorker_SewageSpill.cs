@@ -24,11 +24,10 @@ namespace RenlaLix
 			// The chosen pipe is destroyed and the filth is placed near the spot where it stood.
 			pipe.parent.Destroy(DestroyMode.KillFinalize);
 			var filth = ThingMaker.MakeThing(DubDef.FilthFaeces) as Filth;
-			var maybe_yield_this = IntVec3.Invalid;
 
 			// Called by reflection, so a change to this method's parameter list breaks it only at
 			// runtime. The found spot comes back through the out argument, args[4].
-			var args = new object[] { intVec, map, filth, true, maybe_yield_this, null };
+			var args = new object[] { intVec, map, filth, true, IntVec3.Invalid, null };
 			AccessTools.Method(typeof(GenPlace), "TryFindPlaceSpotNear").Invoke(null, args);
 			GenSpawn.Spawn(filth, (IntVec3)args[4], map);
 

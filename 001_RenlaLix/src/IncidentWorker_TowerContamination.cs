@@ -11,7 +11,7 @@ namespace RenlaLix
         /// Water towers that hold water, are not already contaminated, and sit on nets without a
         /// filter.
         /// </summary>
-        public IEnumerable<CompWaterStorage> pango(Map map)
+        public IEnumerable<CompWaterStorage> ContaminableTowers(Map map)
         {
             return DubUtils.PipeNet(map).PipeNets.Where(x => x.WaterTowers.Any() && !x.HasFilter).SelectMany(x => x.WaterTowers).Where(x => x.WaterQuality != ContaminationLevel.Contaminated && x.WaterStorage > 0);
         }
@@ -20,14 +20,13 @@ namespace RenlaLix
 		{
 			var map = (Map)parms.target;
 			
-			return pango(map).Any();
+			return ContaminableTowers(map).Any();
 		}
 
 		public override bool TryExecuteWorker(IncidentParms parms)
 		{
 			var map = (Map)parms.target;
-			var thebigc = map.GetComponent<MapComponent_Hygiene>();
-			if (!pango(map).TryRandomElement(out var storage))
+			if (!ContaminableTowers(map).TryRandomElement(out var storage))
 			{
 				return false;
 			}
