@@ -82,7 +82,7 @@ namespace Tests
 				Assert.DoesNotContain(tank.comps, c => c.compClass == typeof(CompQuality));
 				Assert.Single(soda.comps);
 				Assert.Contains(DefExtensions.ThingPollutionTypes, p => p.def == DubDef.FilthFaeces);
-				Assert.Contains(DefExtensions.TerrainPollitionTypes, p => p.def == DubDef.Marsh);
+				Assert.Contains(DefExtensions.TerrainPollutionTypes, p => p.def == DubDef.Marsh);
 				Assert.Contains(DubDef.Marsh, DefExtensions.TaggedTerrains);
 				Assert.Contains(TerrainDefOf.WaterDeep, DefExtensions.TaggedTerrains);
 				Assert.Contains(TerrainDefOf.WaterOceanShallow, DefExtensions.TaggedTerrains);

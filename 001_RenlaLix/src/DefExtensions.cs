@@ -19,7 +19,7 @@ namespace RenlaLix
 	/// </summary>
 	public class DefExtensions : Def
 	{
-		public static List<TerrainPollutionType> TerrainPollitionTypes = new List<TerrainPollutionType>();
+		public static List<TerrainPollutionType> TerrainPollutionTypes = new List<TerrainPollutionType>();
 		public static List<ThingPollutionType> ThingPollutionTypes = new List<ThingPollutionType>();
 
 		public static List<TerrainDef> TaggedTerrains = new List<TerrainDef>();
@@ -116,23 +116,23 @@ namespace RenlaLix
 		{
 			// Passing false returns null when the category is absent, so the soda step is skipped
 			// rather than failing.
-			var ThingDef = DefDatabase<ThingCategoryDef>.GetNamed("VG_Sodas", false);
-			if (ThingDef != null)
+			var sodas = DefDatabase<ThingCategoryDef>.GetNamed("VG_Sodas", false);
+			if (sodas != null)
 			{
-				foreach(var s1 in ThingDef.childThingDefs)
+				foreach(var soda in sodas.childThingDefs)
                 {
-					if (!s1.HasModExtension<WaterExt>())
+					if (!soda.HasModExtension<WaterExt>())
 					{
-						if (s1.modExtensions == null)
-							s1.modExtensions = new List<DefModExtension>();
-						s1.modExtensions.Add(new WaterExt());
+						if (soda.modExtensions == null)
+							soda.modExtensions = new List<DefModExtension>();
+						soda.modExtensions.Add(new WaterExt());
 					}
 				}
 			}
 			foreach (var s in drinkDefsToLookfor)
 			{
 				// Names not loaded give null and are skipped.
-				var thing = DefDatabase<Verse.ThingDef>.defsByName.TryGetValue(s);
+				var thing = DefDatabase<ThingDef>.defsByName.TryGetValue(s);
 				if (thing != null)
 				{
 					if (!thing.HasModExtension<WaterExt>())
@@ -144,7 +144,7 @@ namespace RenlaLix
 				}
 			}
 
-			var Goodthings = from x in DefDatabase<Verse.ThingDef>.AllDefs where x.HasModExtension<WaterExt>() select x;
+			var Goodthings = from x in DefDatabase<ThingDef>.AllDefs where x.HasModExtension<WaterExt>() select x;
 			foreach(var thing in Goodthings)
             {
 				// Drinks is a set, so repeat passes add no duplicates.
@@ -234,7 +234,7 @@ namespace RenlaLix
 						def = def,
 						toxicity = type.toxicity
 					};
-					TerrainPollitionTypes.Add(tPollType);
+					TerrainPollutionTypes.Add(tPollType);
 				}
 			}
 		}
