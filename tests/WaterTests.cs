@@ -58,7 +58,7 @@ namespace Tests
 			Assert.Contains(m.listerThings.AllThings, x => x is MoteThrown);
 			Assert.Equal(0, DubUtils.Hygiene(m).IrrigationGrid.Grid.Sum());
 			Boot.Tick(1);
-			Assert.NotNull(typeof(CompSprinkler).GetField("wickSustainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c));
+			Assert.NotNull(typeof(CompSprinkler).GetField("spraySustainer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c));
 			var u = T(0, 3);
 			t.WaterStorage = u.WaterStorage = c.usage / 2;
 			Go(s);

@@ -25,7 +25,7 @@ namespace RenlaLix
         public bool ShouldSpray;
         public float usagePerCell = 0.16f;
         public CompFlickable flicker;
-        private Sustainer wickSustainer;
+        private Sustainer spraySustainer;
         public CompProperties_Sprinkler Props => (CompProperties_Sprinkler)props;
         /// <summary>
         /// Water drawn per spray, scaled by how many cells the current radius covers.
@@ -40,10 +40,10 @@ namespace RenlaLix
             PipeComp = parent.GetComp<CompPipe>();
         }
 
-        public void StartWickSustainer()
+        public void StartSpraySustainer()
         {
             var info = SoundInfo.InMap(parent, MaintenanceType.PerTick);
-            wickSustainer = ZenreRex.sprinklers.TrySpawnSustainer(info);
+            spraySustainer = ZenreRex.sprinklers.TrySpawnSustainer(info);
         }
 
         public override void PostExposeData()
@@ -59,17 +59,17 @@ namespace RenlaLix
             // or has ended.
             if(IsSpraying)
             {
-                if(wickSustainer == null)
+                if(spraySustainer == null)
                 {
-                    StartWickSustainer();
+                    StartSpraySustainer();
                 }
-                else if(wickSustainer.Ended)
+                else if(spraySustainer.Ended)
                 {
-                    StartWickSustainer();
+                    StartSpraySustainer();
                 }
                 else
                 {
-                    wickSustainer.Maintain();
+                    spraySustainer.Maintain();
                 }
             }
 
@@ -115,22 +115,22 @@ namespace RenlaLix
             if(!parent.Position.UsesOutdoorTemperature(parent.Map))
             {
                 var ambientTemperature = parent.AmbientTemperature;
-                var num = Mathf.InverseLerp(20f, 120f, ambientTemperature);
-                num = Mathf.Clamp01(num);
-                var num2 = -100f * num * 4.16666651f;
-                var num3 =
-                    GenTemperature.ControlTemperatureTempChange(parent.Position, parent.Map, num2, 20f);
-                if(!Mathf.Approximately(num3, 0f))
+                var strength = Mathf.InverseLerp(20f, 120f, ambientTemperature);
+                strength = Mathf.Clamp01(strength);
+                var energy = -100f * strength * 4.16666651f;
+                var tempChange =
+                    GenTemperature.ControlTemperatureTempChange(parent.Position, parent.Map, energy, 20f);
+                if(!Mathf.Approximately(tempChange, 0f))
                 {
-                    parent.GetRoom(RegionType.Set_All).Temperature += num3;
+                    parent.GetRoom(RegionType.Set_All).Temperature += tempChange;
                 }
             }
         }
 
         public bool TrySpray()
         {
-            var previousMap = parent.Map;
-            if(previousMap == null)
+            var map = parent.Map;
+            if(map == null)
             {
                 return false;
             }
@@ -149,48 +149,46 @@ namespace RenlaLix
             }
 
             IsSpraying = true;
-            var num = usage;
+            var remaining = usage;
             // Towers are drained in random order until the usage is met.
             foreach(var tower in PipeComp.pipeNet.WaterTowers.InRandomOrder())
             {
-                var num2 = Mathf.Min(tower.WaterStorage, num);
-                tower.WaterStorage -= num2;
+                var drawn = Mathf.Min(tower.WaterStorage, remaining);
+                tower.WaterStorage -= drawn;
                 if(float.IsNaN(tower.WaterStorage))
                 {
                     tower.WaterStorage = 0;
                     Log.Error("NaN on WaterStorage in TrySpray");
                 }
 
-                num -= num2;
-                if(!(num <= 0f))
+                remaining -= drawn;
+                if(remaining <= 0f)
                 {
-                    continue;
+                    break;
                 }
-
-                break;
             }
 
             Cooling();
 
-            var num3 = GenRadial.NumCellsInRadius(radius);
-            for(var i = 0; i < num3; i++)
+            var cellCount = GenRadial.NumCellsInRadius(radius);
+            for(var i = 0; i < cellCount; i++)
             {
                 var pos = parent.Position + GenRadial.RadialPattern[i];
                 // Only cells in line of sight from the sprinkler are reached, for both
                 // extinguishing and irrigation.
-                if(!GenSight.LineOfSight(parent.Position, pos, previousMap))
+                if(!GenSight.LineOfSight(parent.Position, pos, map))
                 {
                     continue;
                 }
 
-                if(pos.ContainsStaticFire(previousMap))
+                if(pos.ContainsStaticFire(map))
                 {
                     var firstThing =
-                        pos.GetFirstThing(previousMap, ThingDefOf.Fire);
+                        pos.GetFirstThing(map, ThingDefOf.Fire);
                     firstThing?.TakeDamage(new DamageInfo(DamageDefOf.Extinguish, 10f));
                 }
 
-                if(ShouldIrrigate && pos.GetTerrain(previousMap).fertility > 0f)
+                if(ShouldIrrigate && pos.GetTerrain(map).fertility > 0f)
                 {
                     // Irrigation is added only on fertile terrain, 3 per spray, capped at 100 per
                     // cell.
@@ -204,7 +202,7 @@ namespace RenlaLix
             moteThrown.exactScale = new Vector3(radius * 2f, 1f, radius * 2f);
             moteThrown.rotationRate = Rand.Chance(0.5f) ? (-30) : (30);
             moteThrown.exactPosition = parent.Position.ToVector3Shifted();
-            GenSpawn.Spawn(moteThrown, parent.Position, previousMap);
+            GenSpawn.Spawn(moteThrown, parent.Position, map);
             return true;
         }
 
@@ -229,23 +227,20 @@ namespace RenlaLix
                 yield return c;
             }
 
-            Command_Action command_Action;
-            Command_Action command_Action3;
-
-            command_Action = new Command_Action();
-            command_Action.action = sprinkDown;
-            command_Action.defaultLabel = "CommandSprinkleDown".Translate();
-            command_Action.defaultDesc = "CommandSprinkleDown".Translate();
-            command_Action.hotKey = KeyBindingDefOf.Misc5;
-            command_Action.icon = ContentFinder<Texture2D>.Get("MIVIREX/UI/rangeDown");
-            yield return command_Action;
-            command_Action3 = new Command_Action();
-            command_Action3.action = sprinkUp;
-            command_Action3.defaultLabel = "CommandSprinkleUp".Translate();
-            command_Action3.defaultDesc = "CommandSprinkleUp".Translate();
-            command_Action3.hotKey = KeyBindingDefOf.Misc4;
-            command_Action3.icon = ContentFinder<Texture2D>.Get("MIVIREX/UI/rangeUp");
-            yield return command_Action3;
+            var rangeDown = new Command_Action();
+            rangeDown.action = sprinkDown;
+            rangeDown.defaultLabel = "CommandSprinkleDown".Translate();
+            rangeDown.defaultDesc = "CommandSprinkleDown".Translate();
+            rangeDown.hotKey = KeyBindingDefOf.Misc5;
+            rangeDown.icon = ContentFinder<Texture2D>.Get("MIVIREX/UI/rangeDown");
+            yield return rangeDown;
+            var rangeUp = new Command_Action();
+            rangeUp.action = sprinkUp;
+            rangeUp.defaultLabel = "CommandSprinkleUp".Translate();
+            rangeUp.defaultDesc = "CommandSprinkleUp".Translate();
+            rangeUp.hotKey = KeyBindingDefOf.Misc4;
+            rangeUp.icon = ContentFinder<Texture2D>.Get("MIVIREX/UI/rangeUp");
+            yield return rangeUp;
         }
     }
 }
