@@ -57,8 +57,8 @@ namespace RenlaLix
 
 		public void Dirtify(IntVec3 c)
 		{
-			var intVec = map.mapDrawer.SectionCoordsAt(c);
-			DirtyFlags[intVec.x, intVec.z] = true;
+			var section = map.mapDrawer.SectionCoordsAt(c);
+			DirtyFlags[section.x, section.z] = true;
 		}
 
 		public GridLayer(Map map, Color col)
@@ -89,12 +89,10 @@ namespace RenlaLix
 
 		public Color GetCellExtraColor(int index)
 		{
-			var cell = map.cellIndices.IndexToCell(index);
 			// Maps 0..GridLimit to 0..1 for the colour fade; values at or above GridLimit draw at
 			// full colour.
 			var t = GenMath.LerpDoubleClamped(0f, GridLimit, 0f, 1f, Grid[index]);
-			var t2 = Color.Lerp(GridColourClear, GridColour, t);
-			return t2;
+			return Color.Lerp(GridColourClear, GridColour, t);
 		}
 
 		public void ExposeData()
@@ -125,19 +123,19 @@ namespace RenlaLix
 		/// </summary>
 		public void AddRadial(IntVec3 center, Map map, float radius, float depth)
 		{
-			var num = GenRadial.NumCellsInRadius(radius);
-			for (var i = 0; i < num; i++)
+			var cellCount = GenRadial.NumCellsInRadius(radius);
+			for (var i = 0; i < cellCount; i++)
 			{
-				var intVec = center + GenRadial.RadialPattern[i];
+				var cell = center + GenRadial.RadialPattern[i];
 				// The index is computed before the bounds check but only used for in-bounds cells.
-				var index = map.cellIndices.CellToIndex(intVec);
-				if (intVec.InBounds(map))
+				var index = map.cellIndices.CellToIndex(cell);
+				if (cell.InBounds(map))
 				{
-					var num2 = (center - intVec).LengthHorizontal;
-					var a = 1f - (num2 / radius);
-					if (Grid[index] < (a * depth))
+					var distance = (center - cell).LengthHorizontal;
+					var falloff = 1f - (distance / radius);
+					if (Grid[index] < (falloff * depth))
 					{
-						Grid[index] = a * depth;
+						Grid[index] = falloff * depth;
 					}
 				}
 			}
@@ -149,18 +147,18 @@ namespace RenlaLix
 		/// </summary>
 		public void RemoveRadial(IntVec3 center, Map map, float radius, float depth)
 		{
-			var num = GenRadial.NumCellsInRadius(radius);
-			for (var i = 0; i < num; i++)
+			var cellCount = GenRadial.NumCellsInRadius(radius);
+			for (var i = 0; i < cellCount; i++)
 			{
-				var intVec = center + GenRadial.RadialPattern[i];
-				var index = map.cellIndices.CellToIndex(intVec);
-				if (intVec.InBounds(map))
+				var cell = center + GenRadial.RadialPattern[i];
+				var index = map.cellIndices.CellToIndex(cell);
+				if (cell.InBounds(map))
 				{
-					var num2 = (center - intVec).LengthHorizontal;
-					var num3 = (num2 / radius) * depth;
-					if (num3 < Grid[index])
+					var distance = (center - cell).LengthHorizontal;
+					var cap = (distance / radius) * depth;
+					if (cap < Grid[index])
 					{
-						Grid[index] = num3;
+						Grid[index] = cap;
 					}
 				}
 			}
@@ -201,11 +199,11 @@ namespace RenlaLix
 		/// </summary>
 		public void AddAtCapped(IntVec3 c, float added, float cap, bool regen = true, bool setdirty = true, MapMeshFlag Flag = MapMeshFlag.None)
 		{
-			var num = map.cellIndices.CellToIndex(c);
-			var num2 = Grid[num];
-			var num3 = Mathf.Clamp(num2 + added, 0f, cap);
-			Grid[num] = num3;
-			if (Mathf.Abs(num3 - num2) > 0f)
+			var index = map.cellIndices.CellToIndex(c);
+			var before = Grid[index];
+			var after = Mathf.Clamp(before + added, 0f, cap);
+			Grid[index] = after;
+			if (Mathf.Abs(after - before) > 0f)
 			{
 				if (setdirty)
 				{
@@ -228,11 +226,11 @@ namespace RenlaLix
 		/// </summary>
 		public void AddAt(IntVec3 c, float v, bool regen = true, bool setdirty = true, MapMeshFlag Flag = MapMeshFlag.None)
 		{
-			var num = map.cellIndices.CellToIndex(c);
-			var num2 = Grid[num];
-			var num3 = num2 + v;
-			Grid[num] = num3;
-			if (Mathf.Abs(num2 - num3) > 0f)
+			var index = map.cellIndices.CellToIndex(c);
+			var before = Grid[index];
+			var after = before + v;
+			Grid[index] = after;
+			if (Mathf.Abs(before - after) > 0f)
 			{
 				if (setdirty)
 				{
@@ -252,14 +250,14 @@ namespace RenlaLix
 
 		public void SetAt(IntVec3 c, float val, bool regen = true, bool setdirty = true, MapMeshFlag Flag = MapMeshFlag.None)
 		{
-			var num = map.cellIndices.CellToIndex(c);
+			var index = map.cellIndices.CellToIndex(c);
 			// An exact float comparison skips the write and all redraw work when the value is
 			// unchanged.
-			if (Grid[num] == val)
+			if (Grid[index] == val)
 			{
 				return;
 			}
-			Grid[num] = val;
+			Grid[index] = val;
 			if (setdirty)
 			{
 				Drawer.SetDirty();
