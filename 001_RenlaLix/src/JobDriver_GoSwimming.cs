@@ -86,12 +86,12 @@ namespace RenlaLix
 			if (tub != null)
 			{
 				tub.occupants.Remove(pawn);
-				var flag = Enumerable.Any(GenAdj.OccupiedRect(tub), delegate(IntVec3 vec)
+				var overGeyser = Enumerable.Any(GenAdj.OccupiedRect(tub), delegate(IntVec3 vec)
 				{
 					return vec.GetFirstThing<Building_SteamGeyser>(tub.Map) != null;
 				});
 				var thoughtDef = ThoughtDef.Named("HeatedPool");
-				if (flag && thoughtDef != null)
+				if (overGeyser && thoughtDef != null)
 				{
 					pawn.needs.mood.thoughts.memories.TryGainMemory(thoughtDef, pawn);
 				}

@@ -11,7 +11,7 @@ namespace RenlaLix
 
         public override void NeedInterval()
         {
-            CurLevel -= def.fallPerDay * pawn.GetStatValue(DubDef.BladderRateMultiplier) * 150f / 60000f;
+            CurLevel -= def.fallPerDay * pawn.GetStatValue(DubDef.BladderRateMultiplier) * 150f / GenDate.TicksPerDay;
         }
     }
 }

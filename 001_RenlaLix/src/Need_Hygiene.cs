@@ -11,7 +11,7 @@ namespace RenlaLix
 
         public override void NeedInterval()
         {
-            CurLevel -= def.fallPerDay * 150f / 60000f;
+            CurLevel -= def.fallPerDay * 150f / GenDate.TicksPerDay;
         }
 
         public void clean(float amount)
