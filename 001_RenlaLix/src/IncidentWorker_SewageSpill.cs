@@ -20,14 +20,14 @@ namespace RenlaLix
 			{
 				return false;
 			}
-			var intVec = pipe.parent.Position;
+			var pipePosition = pipe.parent.Position;
 			// The chosen pipe is destroyed and the filth is placed near the spot where it stood.
 			pipe.parent.Destroy(DestroyMode.KillFinalize);
 			var filth = ThingMaker.MakeThing(DubDef.FilthFaeces) as Filth;
 
 			// Called by reflection, so a change to this method's parameter list breaks it only at
 			// runtime. The found spot comes back through the out argument, args[4].
-			var args = new object[] { intVec, map, filth, true, IntVec3.Invalid, null };
+			var args = new object[] { pipePosition, map, filth, true, IntVec3.Invalid, null };
 			AccessTools.Method(typeof(GenPlace), "TryFindPlaceSpotNear").Invoke(null, args);
 			GenSpawn.Spawn(filth, (IntVec3)args[4], map);
 

@@ -58,9 +58,9 @@ namespace RenlaLix
 			// A failed write of the version string must not stop loading.
 			try
 			{
-				string compareStr = this.Content.PackageId + " 3.0.2100";
-				Log.Message(compareStr);
-				Settings.LastVersion = compareStr;
+				string version = this.Content.PackageId + " 3.0.2100";
+				Log.Message(version);
+				Settings.LastVersion = version;
 				Settings.Write();
 			}
 			catch (Exception)
